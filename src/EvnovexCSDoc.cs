@@ -436,9 +436,9 @@ img {
                     if (t2 == "###方法" && (grp = EvnovexPhp.arr_match(@"([\S]+?)\s*\(", s)) != null) funcname = grp[1];
                     if ((t2 == "##类" || t2 == "##接口") && (grp = EvnovexPhp.arr_match(@"([\S]+?)\s*(?:\:|{|$)", s)) != null) funcname = grp[1];
                     t1 = t1 +"\n        <item>" + s + "</item>\n";
-                    // Only summaries whose text begins with "--" are emitted. For example, "///
-                    // <summary>--Adds two" is listed, while "/// <summary>Adds two" is dropped
-                    // silently.
+                    // Summaries whose text begins with "--" are left out ("!" negates the match).
+                    // For example, "/// <summary>Adds two" is listed, while "///
+                    // <summary>--Adds two" is dropped silently.
                     if (EvnovexPhp.preg_match("!/<summary>[\\n\\s]*--(.*?)<\\/summary>/is", t1))
                         ret = ret + "\n    <group namespace=\"" + ns + "\" funcname=\"" + funcname + "\" type=\"" + t2+ "\" classPath=\"" + ns + "." + cname + "\" >\n" + t1 + "\n    </group>\n";
                     // The buffer is cleared whether or not the group was emitted, so a doc block
