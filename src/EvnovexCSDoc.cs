@@ -400,8 +400,8 @@ img {
 
                 // The trailing "{" is stripped from public lines so the ")$" test below still sees
                 // a method signature. For example, "public void Run() {" becomes "public void
-                // Run() ".
-                if ((grp = EvnovexPhp.arr_match(@"^(.+)\{$", s))!=null && EvnovexPhp.preg_match("/public/i", s))
+                // Run()" and is listed as a method.
+                if ((grp = EvnovexPhp.arr_match(@"^(.+?)\s*\{$", s))!=null && EvnovexPhp.preg_match("/public/i", s))
                 {
                     s = grp[1];
                 }
@@ -420,7 +420,7 @@ img {
                     cname = grp[1];
                     t2 = "##类"; 
                 }
-                if ((grp = EvnovexPhp.arr_match(@"inface\s+(.+)", s)) != null) { cname = grp[1]; t2 = "##接口";
+                if ((grp = EvnovexPhp.arr_match(@"interface\s+(.+)", s)) != null) { cname = grp[1]; t2 = "##接口";
                 }
 
                 // The pattern is slash-delimited and means "line starts with ///". Any other line

@@ -138,7 +138,8 @@ namespace GardeTix.Tests
         {
             int calls = 0;
             var timer = EvnovexTools.EvnovexTimer(() => { Interlocked.Increment(ref calls); return true; }, 20, 3);
-            Thread.Sleep(400);
+            for (int i = 0; i < 100 && timer.Enabled; i++) Thread.Sleep(50);
+            Thread.Sleep(100);
             Assert.Equal(3, calls);
             Assert.False(timer.Enabled);
         }
