@@ -9,7 +9,7 @@ namespace GardeTix
     /// </summary>
     public class EvnovexE4x
     {
-        public XmlDocument Doc { get; }
+        private XmlDocument Doc = null;
         public EvnovexE4x(string xml)
         {
             Doc = new XmlDocument();
