@@ -18,10 +18,11 @@ namespace GardeTix
         private static Regex MkRegex(string pattern)
         {
             int end = pattern.LastIndexOf('/');
-            if (pattern.StartsWith("/") && end > 0 && Regex.IsMatch(pattern.Substring(end + 1), "^[imsx]*$"))
+            string flags = pattern.Substring(end + 1);
+            if (pattern.StartsWith("/") && end > 0 && Regex.IsMatch(flags, "^[imsx]*$"))
             {
                 RegexOptions opt = RegexOptions.None;
-                foreach (char c in pattern.Substring(end + 1))
+                foreach (char c in flags)
                 {
                     if (c == 'i') opt |= RegexOptions.IgnoreCase;
                     if (c == 's') opt |= RegexOptions.Singleline;
