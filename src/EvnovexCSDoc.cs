@@ -416,11 +416,11 @@ img {
                 // interface match overrides both, so these tests must stay in this order.
                 t2 = "###属性";
                 if (EvnovexPhp.preg_match(@"\)$", s)) t2 = "###方法";
-                if ((grp = EvnovexPhp.arr_match(@"class\s+(.+)", s)) != null){
+                if ((grp = EvnovexPhp.arr_match(@"^[^/]*?class\s+(.+)", s)) != null){
                     cname = grp[1];
                     t2 = "##类"; 
                 }
-                if ((grp = EvnovexPhp.arr_match(@"interface\s+(.+)", s)) != null) { cname = grp[1]; t2 = "##接口";
+                if ((grp = EvnovexPhp.arr_match(@"^[^/]*?interface\s+(.+)", s)) != null) { cname = grp[1]; t2 = "##接口";
                 }
 
                 // The pattern is slash-delimited and means "line starts with ///". Any other line

@@ -21,7 +21,7 @@ namespace GardeTix
         public static string FormatCreateTabSql(string sql)
         {
             string sql_2 = "";
-            sql_2 = EvnovexPhp.preg_replace(@"\s*\n\s*", "", sql);
+            sql_2 = EvnovexPhp.preg_replace(@"\s*\n\s*", " ", sql);
             sql_2 = EvnovexPhp.preg_replace(@"\s+", " ", sql_2);
             sql_2 = EvnovexPhp.preg_replace(@"\s*,\s*", ",", sql_2);
             sql_2 = EvnovexPhp.preg_replace(@"\(\s*", "(", sql_2);
@@ -32,7 +32,7 @@ namespace GardeTix
             sql_2 = sql_2.Substring(0,i1 + 1) +"\n    " + sql_2.Substring(i1+1);
 
 
-            string[][] ret = EvnovexPhp.preg_match_all(@"/(\([^\)\(]+,\n[^\)\(]+\))/s", sql_2, true);
+            string[][] ret = EvnovexPhp.preg_match_all(@"/(\([^\)\(\n]+,\n[^\)\(]+\))/s", sql_2, true);
             if (ret != null)
             {
                 foreach (var x in ret[1])

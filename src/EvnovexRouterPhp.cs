@@ -40,7 +40,8 @@ namespace GardeTix
             if (evnovexIsEncode)
             {
                 string key = EvnovexTools.time33(jstr);
-                url = url + "?encodeCall=" + key;
+                Uri uri = new Uri(url);
+                url = uri.GetLeftPart(UriPartial.Query) + (uri.Query == "" ? "?" : "&") + "encodeCall=" + key;
                 jstr = EvnovexTools.EvnovexEncode(jstr, key);
             }
             HttpResponseMessage res = await Client.PostAsync(url, new StringContent(jstr, Encoding.UTF8, "application/json"));

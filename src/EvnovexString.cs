@@ -15,11 +15,11 @@ namespace GardeTix
 
         public static bool operator ==(EvnovexString a, EvnovexString b)
         {
-            return a.Value == b.Value;
+            return a?.Value == b?.Value;
         }
         public static bool operator !=(EvnovexString a, EvnovexString b)
         {
-            return a.Value!=b.Value;
+            return a?.Value!=b?.Value;
         }
         public static bool operator >(EvnovexString a, EvnovexString b)
         {
@@ -76,7 +76,7 @@ namespace GardeTix
             {
                 return true;
             }
-            else if (EvnovexPhp.preg_match(@"/^(i:|s:|d:|i:)\d+.+;$/", item))
+            else if (EvnovexPhp.preg_match(@"/^(i:|s:|d:|i:)\d+.*;$/", item))
             {
                 return true;
             }

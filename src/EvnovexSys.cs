@@ -81,6 +81,7 @@ namespace GardeTix
             int num = 0;
             foreach (var process in Process.GetProcessesByName(exeName))
             {
+                if (process.Id == currentProcess.Id) continue;
                 num++;
                 try
                 {
@@ -109,7 +110,7 @@ namespace GardeTix
                 shell = "cmd.exe";
             }
             if (shell == "") throw new Exception("未知的操作系统(" + vers + ")!");
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = shell;
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.RedirectStandardInput = true;
@@ -117,6 +118,7 @@ namespace GardeTix
             p.StartInfo.RedirectStandardError = true;
             p.StartInfo.CreateNoWindow = true;
             p.Start();
+            p.BeginErrorReadLine();
             p.StandardInput.WriteLine(cmd);
             p.StandardInput.WriteLine("exit");
             string result = p.StandardOutput.ReadToEnd();
@@ -337,7 +339,7 @@ namespace GardeTix
                 if (Ip.StartsWith("http"))
                 {
                     WebRequest request = WebRequest.Create(Ip);
-                    HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                    using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                     if ((int)response.StatusCode == 200) return true;
                     Uri myUri = new Uri(Ip);
                     Ip = myUri.Host;
@@ -353,6 +355,7 @@ namespace GardeTix
             }
             catch (Exception ee)
             {
+                (ee as WebException)?.Response?.Dispose();
                 if (EvnovexPhp.preg_match("/404/",ee.Message))
                 {
                     return true;
@@ -441,7 +444,7 @@ namespace GardeTix
                 }
                 else
                 {
-                    xml = "<data>" + str + "</data>";
+                    xml = "<data>" + EvnovexE4x.ToXmlValue(str) + "</data>";
                 }
             }
             else if(dataXml is EvnovexKvs)
@@ -459,6 +462,7 @@ namespace GardeTix
             else
             {
                 string str1 = JsonConvert.SerializeObject(dataXml);
+                if (!str1.StartsWith("{")) str1 = "{\"" + (str1.StartsWith("[") ? "array" : "#text") + "\":" + str1 + "}";
                 var doc1 = JsonConvert.DeserializeXmlNode(str1, "data");
                 var e4xItem = new EvnovexE4x(doc1);
                 xml += e4xItem.ToStr(null,false);

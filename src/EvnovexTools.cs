@@ -239,8 +239,8 @@ namespace GardeTix
                 timer.AutoReset = true;
             }
             timer.Elapsed+=new System.Timers.ElapsedEventHandler((object s, ElapsedEventArgs e)=>{
-                count++;
-                if(max>0 && count>=max) timer.Stop();
+                int n = System.Threading.Interlocked.Increment(ref count);
+                if(max>0 && n>=max) timer.Stop();
                 if(!func()) timer.Stop();
             });
             timer.Start();

@@ -22,7 +22,7 @@ namespace GardeTix
             if (is_encode)
             {
                 string key = EvnovexTools.time33(jstr);
-                phpProUrl = phpProUrl + "?encodeCall=" + key;
+                phpProUrl = _jwRequest.Jw_uri.GetLeftPart(UriPartial.Query) + (_jwRequest.Jw_uri.Query == "" ? "?" : "&") + "encodeCall=" + key;
                 jstr = EvnovexTools.EvnovexEncode(jstr, key);
             }
             return UploadString(phpProUrl, jstr);
@@ -34,7 +34,7 @@ namespace GardeTix
             if (is_encode)
             {
                 string key = EvnovexTools.time33(jstr);
-                phpProUrl = phpProUrl + "?encodeCall=" + key;
+                phpProUrl = _jwRequest.Jw_uri.GetLeftPart(UriPartial.Query) + (_jwRequest.Jw_uri.Query == "" ? "?" : "&") + "encodeCall=" + key;
                 jstr = EvnovexTools.EvnovexEncode(jstr, key);
             }
             return await UploadStringTaskAsync(phpProUrl, jstr);

@@ -107,7 +107,7 @@ namespace GardeTix
                 if ((string)req["refrm"] == "xml") return EvnovexSys.retMess(result).ToStr();
                 return result as string ?? EvnovexPhp.json_encode(result, true);
             }
-            return EvnovexSys.retMess("err!", "no such function: " + EvnovexE4x.ToXmlValue(call)).ToStr();
+            return EvnovexSys.retMess("err!", "no such function: " + call).ToStr();
         }
     }
 }

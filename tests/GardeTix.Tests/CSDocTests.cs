@@ -16,7 +16,7 @@ namespace Demo
     public class Circle
     {
         /// <summary>
-        /// Area of the circle
+        /// Area of the circle, as a class method
         /// </summary>
         /// <param name=""r"">radius</param>
         /// <returns>the area</returns>
@@ -25,7 +25,7 @@ namespace Demo
             return r * r;
         }
         /// <summary>
-        /// Its colour
+        /// Its colour, set through an interface like this
         /// </summary>
         public string Colour { get; set; }
         /// <summary>--Hidden helper</summary>
@@ -92,6 +92,7 @@ namespace Demo
             Assert.Contains("the area", shapes);
             Assert.Contains("###属性名称: <code>Colour</code>", shapes);
             Assert.DoesNotContain("Secret", shapes);
+            Assert.Equal(3, shapes.Split("所属类: Demo.Circle\n").Length - 1);
             Assert.Contains("###方法名称: <code>Run</code>", File.ReadAllText(dst + "/Tools.html"));
 
             string appendix = File.ReadAllText(dst + "/SubTitle.html");

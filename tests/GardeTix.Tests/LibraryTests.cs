@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using GardeTix;
 using Xunit;
 
@@ -15,6 +16,7 @@ namespace GardeTix.Tests
             string sql = "CREATE TABLE t (\n  id int NOT NULL ,\n  price decimal( 10, 2 ) DEFAULT NULL,\n  name varchar(20)\n)";
             Assert.Equal("CREATE TABLE t (\n    id int NOT NULL,\n    price decimal(10,2) DEFAULT NULL,\n    name varchar(20)\n)",
                 EvnovexDb.FormatCreateTabSql(sql));
+            Assert.Equal("CREATE TABLE t (\n    id int,\n    name text\n)", EvnovexDb.FormatCreateTabSql("CREATE TABLE\nt (\nid int,\nname\ntext\n)"));
         }
 
         [Fact]
@@ -22,6 +24,8 @@ namespace GardeTix.Tests
         {
             Assert.True(new EvnovexString("a") == new EvnovexString("a"));
             Assert.True(new EvnovexString("a") < new EvnovexString("b"));
+            Assert.False(new EvnovexString("a").Equals(null));
+            Assert.False(new EvnovexString("a").Equals("a"));
             Assert.True(EvnovexString.NatCompare("v2", "v10") < 0);
             Assert.Equal(new[] { "v1", "v2", "v10" }, EvnovexString.Natsort(new[] { "v10", "v2", "v1" }));
         }
@@ -35,6 +39,7 @@ namespace GardeTix.Tests
             Assert.False(EvnovexString.is_xml("<a>"));
             Assert.True(EvnovexString.is_ser("a:1:{i:0;s:1:\"x\";}"));
             Assert.True(EvnovexString.is_ser("b:1;"));
+            Assert.True(EvnovexString.is_ser("i:5;"));
             Assert.False(EvnovexString.is_ser("hello"));
         }
 
@@ -78,12 +83,18 @@ namespace GardeTix.Tests
             string xml = EvnovexSys.retMess(new { n = 5 }).ToStr();
             Assert.StartsWith("<?xml", xml);
             Assert.EndsWith("<mess>ok!</mess><data><n>5</n></data></response>", xml);
+            Assert.Equal("<response><mess>ok!</mess><data><array>x</array><array>y</array></data></response>", EvnovexSys.retMess(new[] { "x", "y" }).ToStr(null, false));
+            Assert.Equal("<response><mess>ok!</mess><data>5</data></response>", EvnovexSys.retMess(5).ToStr(null, false));
+            Assert.Equal("<response><mess>ok!</mess><data>a &amp; b</data></response>", EvnovexSys.retMess("a & b").ToStr(null, false));
         }
 
         [Fact]
         public void ShellAndMkdir()
         {
             Assert.Equal("hi", EvnovexSys.Exec_shell("echo hi"));
+            Task<string> noisy = Task.Run(() => EvnovexSys.Exec_shell("head -c 200000 /dev/zero | tr '\\0' x >&2; echo ok"));
+            Assert.True(noisy.Wait(20000));
+            Assert.Equal("ok", noisy.Result);
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "a", "b");
             Assert.True(EvnovexSys.MkdirApache(dir));
             Assert.True(Directory.Exists(dir));
