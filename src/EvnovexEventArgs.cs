@@ -2,9 +2,9 @@ using System;
 
 namespace GardeTix
 {
-    public class EvnovexEventArgs1<T>:System.EventArgs
+    public class EvnovexEventArgs<T>:System.EventArgs
     {
-        public EvnovexEventArgs1(T t)
+        public EvnovexEventArgs(T t)
         {
             data = t;
         }
