@@ -63,8 +63,7 @@ namespace GardeTix
         {
             Process currentProcess = Process.GetCurrentProcess();
             string exeName = currentProcess.ProcessName;
-            var processes = Process.GetProcesses(".")
-                .Select(proc => proc);
+            var processes = Process.GetProcesses(".");
 
             int count = 0;
             foreach (var proc in processes)
@@ -225,7 +224,6 @@ namespace GardeTix
                 Directory.CreateDirectory(path);
                 return EvnovexPhp.file_exists(path, false);
             }
-            string PathSplit = Path.DirectorySeparatorChar.ToString();
             string[] arr = EvnovexPhp.preg_split("/", path);
             string fpath = "";
             foreach (var item in arr)
@@ -255,8 +253,8 @@ namespace GardeTix
             {
                 if (type.IsClass)
                 {
-                    Type write = type.GetInterface(Iname);
-                    if (write != null)
+                    Type interfaceType = type.GetInterface(Iname);
+                    if (interfaceType != null)
                     {
                         return type;
                     }
@@ -340,7 +338,7 @@ namespace GardeTix
                 {
                     WebRequest request = WebRequest.Create(Ip);
                     using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                    if ((int)response.StatusCode == 200) return true;
+                    if (response.StatusCode == HttpStatusCode.OK) return true;
                     Uri myUri = new Uri(Ip);
                     Ip = myUri.Host;
                 }
@@ -420,7 +418,6 @@ namespace GardeTix
         /// <param name="dataXml">可以是字符串或者wjwKvs对象或者一个任意类型的对象，传字符串就是字符串节点，array会转为array节点，对象会转为object多节点，数字或字符串也有意义</param>
         public static EvnovexE4x retMess(object dataXml = null, string errMess = "")
         {
-            EvnovexE4x e4x = null;
             string mess = "ok!";
             string str = "";
             string xml = "";
@@ -450,12 +447,12 @@ namespace GardeTix
             else if(dataXml is EvnovexKvs)
             {
                 xml = "<data>";
-                EvnovexKvs Kvs = dataXml as EvnovexKvs;
-                foreach (KeyValuePair<string, string> item in Kvs)
+                EvnovexKvs kvs = dataXml as EvnovexKvs;
+                foreach (KeyValuePair<string, string> item in kvs)
                 {
                     string name = item.Key;
-                    string key = EvnovexE4x.ToXmlValue(item.Value);
-                    xml += "<" + name + ">" + key + "</" + name + ">";
+                    string value = EvnovexE4x.ToXmlValue(item.Value);
+                    xml += "<" + name + ">" + value + "</" + name + ">";
                 }
                 xml += "</data>";
             }
@@ -472,8 +469,7 @@ namespace GardeTix
             body += "<mess>" + mess + "</mess>";
             body += xml;
             body += "</response>";
-            e4x = new EvnovexE4x(body);
-            return e4x;
+            return new EvnovexE4x(body);
         }
 
         /// <summary>
