@@ -12,13 +12,13 @@ namespace GardeTix
         public static string EvnovexMD5(string strPwd)
         {
             MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] bytesMd5 = Encoding.Default.GetBytes(strPwd);
-            byte[] bytesMd52 = md5.ComputeHash(bytesMd5);
+            byte[] bytes = Encoding.Default.GetBytes(strPwd);
+            byte[] hash = md5.ComputeHash(bytes);
             md5.Clear();
             string strMd5 = "";
-            for (int i = 0; i < bytesMd52.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
-                strMd5 += bytesMd52[i].ToString("x").PadLeft(2, '0');
+                strMd5 += hash[i].ToString("x").PadLeft(2, '0');
             }
             return strMd5;
         }
@@ -190,8 +190,7 @@ namespace GardeTix
             if (oFile == null) oFile = sFile;
             if (File.Exists(oFile)) File.Delete(oFile);
             fs = File.Open(oFile, FileMode.Create, FileAccess.Write);
-            char c = '#';
-            fs.WriteByte((byte)c);
+            fs.WriteByte((byte)'#');
             byte[] ba1 = EvnovexIo.SubBytes(bytes, 0, 9);
             byte[] ss = EvnovexPhp.CoreCrypt(ba1, Encoding.UTF8.GetBytes(pass));
             fs.Write(ss, 0, 9);

@@ -72,8 +72,7 @@ namespace GardeTix
             EvnovexRouterPhp.MkHttpClien(is_new_object);
             EvnovexRouterPhp.evnovexIsEncode = is_encode;
             if (Jw_refrm == null) Jw_refrm = "xml";
-            string messCon= await EvnovexRouterPhp.JsonRouterPhpAsync(Jw_call, Jw_arg, Jw_token,null,Jw_refrm);
-            return messCon;
+            return await EvnovexRouterPhp.JsonRouterPhpAsync(Jw_call, Jw_arg, Jw_token,null,Jw_refrm);
         }
     }
 }
