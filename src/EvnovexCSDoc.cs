@@ -382,7 +382,7 @@ img {
             string ret = "<root path=\"" + fileCs + "\">\n";
             // The reader yields only doc-comment lines and lines starting with public, namespace
             // or class. Everything else in the file is invisible to the parsing below.
-            EvnovexReadRows rec = new EvnovexReadRows(fileCs, @"/^\s*///|^\s*public|^\s*namespace|^\s*class/", false); // isIncludeFilter=false
+            EvnovexReadRows rec = new EvnovexReadRows(fileCs, @"/^\s*///|^\s*public|^\s*namespace|^\s*class/", false); // isReverse=false
 
             string ns = "";  // 命名空间
             string cname = ""; // 类名

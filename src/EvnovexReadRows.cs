@@ -10,18 +10,18 @@ namespace GardeTix
     /// </summary>
     public class EvnovexReadRows : IEnumerable<string>
     {
-        private string File1 = "";
+        private string FilePath = "";
         private string Filter = "";
         private bool IsReverse = false;
         public EvnovexReadRows(string file, string filter, bool isReverse)
         {
-            File1 = file;
+            FilePath = file;
             Filter = filter;
             IsReverse = isReverse;
         }
         public IEnumerator<string> GetEnumerator()
         {
-            foreach (string line in File.ReadLines(File1))
+            foreach (string line in File.ReadLines(FilePath))
             {
                 if (EvnovexPhp.preg_match(Filter, line) != IsReverse) yield return line;
             }
